@@ -1,0 +1,76 @@
+using System;
+using Valrinor.Base;
+using System.Collections.Generic;
+
+namespace Valrinor.SDK
+{
+    internal static class NZObjectExt
+    {
+        #region NZObject Extensions
+
+        /// <summary>
+        /// Looks up a key and casts to TReturn, returning the default on a missing key or a failed
+        /// cast.
+        /// </summary>
+        public static TReturn GetValueOrDefault<TKey, TReturn>(
+            this NZObject<TKey, object> dictionary,
+            TKey key,
+            TReturn defaultValue)
+        {
+            if (typeof(TReturn).IsEnum)
+            {
+                return GetEnumValueOrDefault<TKey, TReturn>(dictionary, key, defaultValue);
+            }
+
+            object value;
+            if (dictionary.TryGetValue(key, out value))
+            {
+                try
+                {
+                    TReturn ret;
+                    // Numeric values may arrive as other integer types, so long goes through
+                    // Convert rather than unboxing; other types must match exactly.
+                    if (typeof(TReturn) == typeof(long))
+                    {
+                        ret = (TReturn)(object)Convert.ToInt64(value);
+                    }
+                    else
+                        ret = (TReturn)value;
+
+                    return ret;
+                }
+                catch (InvalidCastException)
+                {
+                    // A null value for a present key throws here rather than returning the
+                    // default.
+                    NZDebug.Debug("InvalidCasting : " + key.ToString() + " / " + value.ToString() + " / " + value.GetType().Name + " -> " + typeof(TReturn).Name);
+                    return defaultValue;
+                }
+            }
+            NZDebug.Debug("KeyNotFound : " + key.ToString());
+            return defaultValue;
+        }
+
+        public static TReturn GetEnumValueOrDefault<TKey, TReturn>(
+    this NZObject<TKey, object> dictionary,
+    TKey key,
+    TReturn defaultValue)
+        {
+            // Enum values are stored as strings and matched case-insensitively by name; a missing
+            // key compares against the empty string and yields the default.
+            string value = dictionary.GetValueOrDefault<TKey, string>(key, string.Empty);
+            foreach (TReturn enumValue in Enum.GetValues(typeof(TReturn)))
+            {
+                if (enumValue.ToString().ToLower() == value.ToLower())
+                {
+                    return enumValue;
+                }
+            }
+
+            return defaultValue;
+        }
+
+        #endregion
+
+    }
+}
