@@ -261,7 +261,7 @@ namespace Valrinor.SDK
             // Blocks on Acquire() and returns the result directly. The callback is null on
             // purpose, because the async overload wraps this call.
             using(var logger = new Valrinor.Internal.Logger()) {
-                return InterfaceBroker.Request("Valrinor://Infodesk.registerWhitelist",
+                return InterfaceBroker.RequestAsync("Valrinor://Infodesk.registerWhitelist",
                                                () => new Dictionary<string, object> {
                                                    {"deviceNickname", deviceNickname}	//디바이스 별칭
                                                },

@@ -20,7 +20,7 @@ namespace Valrinor.SDK
             internal set { this[keyCode] = value; }
         }
         public string description {
-            get { return this.GetValueOrDefault(keyDescription, null); }
+            get { return this.GetValueOrDefault<string>(keyDescription, null); }
             internal set { this[keyDescription] = value; }
         }
 

@@ -1,7 +1,5 @@
 using System;
 using Valrinor.Base;
-using Valrinor.Interface;
-using Valrinor.SDK.Client;
 using Valrinor.SDK.Editor;
 
 namespace Valrinor.SDK.Internal {

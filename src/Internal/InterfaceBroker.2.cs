@@ -8,7 +8,6 @@ using ValrinorImpl.SDK;
 using Valrinor.SDK.Mock;
 using Valrinor.Internal;
 
-using ValrinorImpl.Auth;
 
 namespace Valrinor.SDK.Internal
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Valrinor.Base;
-using Valrinor.Interface;
 using UnityEngine;
-using Valrinor.SDK.Client;
 using Valrinor.SDK.Editor;
 
 namespace Valrinor.SDK.Internal {
@@ -103,7 +101,7 @@ namespace Valrinor.SDK.Internal {
         }
 
 
-        public static Future<NZResult<T>> Request <T> (string uri, Func<Dictionary<string, object>> initializer, Func<int, string, Dictionary<string, object>, T> responseHandler, Action<NZResult> exceptionHandler) {
+        public static Future<NZResult<T>> Request <T> (string uri, Func<Dictionary<string, object>> initializer, Func<int, string, Dictionary<string, object>, T> responseHandler, Action<NZResult> exceptionHandler = null) {
             return RequestAsync(uri, initializer, responseHandler, exceptionHandler, null);
         }
 
@@ -111,7 +109,7 @@ namespace Valrinor.SDK.Internal {
         /// The callback runs before the future is filled, so a waiter sees the result only after
         /// the callback returns.
         /// </summary>
-        public static Future<NZResult<T>> RequestAsync <T> (string uri, Func<Dictionary<string, object>> initializer, Func<int, string, Dictionary<string, object>, T> responseHandler, Action<NZResult> exceptionHandler, Action<NZResult<T>> callback) {
+        public static Future<NZResult<T>> RequestAsync <T> (string uri, Func<Dictionary<string, object>> initializer, Func<int, string, Dictionary<string, object>, T> responseHandler, Action<NZResult> exceptionHandler = null, Action<NZResult<T>> callback = null) {
             NZResult<T> result = new NZResult<T>();
             Future<NZResult<T>> ft = new Future<NZResult<T>>();
 
@@ -152,22 +150,22 @@ namespace Valrinor.SDK.Internal {
 
 
 
-        public static Future<NZResult> Request (string uri, Func<Dictionary<string, object>> initializer, Action<NZResult> exceptionHandler) {
+        public static Future<NZResult> Request (string uri, Func<Dictionary<string, object>> initializer, Action<NZResult> exceptionHandler = null) {
             return RequestAsync(uri, initializer, null, exceptionHandler, null);
         }
 
-        public static Future<NZResult> RequestAsync (string uri, Func<Dictionary<string, object>> initializer, Action<NZResult> exceptionHandler, Action<NZResult> callback) {
+        public static Future<NZResult> RequestAsync (string uri, Func<Dictionary<string, object>> initializer, Action<NZResult> exceptionHandler = null, Action<NZResult> callback = null) {
             return RequestAsync(uri, initializer, null, exceptionHandler, callback);
         }
 
-        public static Future<NZResult> Request (string uri, Func<Dictionary<string, object>> initializer, Action<int, string> responseHandler, Action<NZResult> exceptionHandler) {
+        public static Future<NZResult> Request (string uri, Func<Dictionary<string, object>> initializer, Action<int, string> responseHandler, Action<NZResult> exceptionHandler = null) {
             return RequestAsync(uri, initializer, responseHandler, exceptionHandler, null);
         }
 
         /// <summary>
         /// Result carries no content, and the optional handler sees only the code and description.
         /// </summary>
-        public static Future<NZResult> RequestAsync (string uri, Func<Dictionary<string, object>> initializer, Action<int, string> responseHandler, Action<NZResult> exceptionHandler, Action<NZResult> callback) {
+        public static Future<NZResult> RequestAsync (string uri, Func<Dictionary<string, object>> initializer, Action<int, string> responseHandler, Action<NZResult> exceptionHandler = null, Action<NZResult> callback = null) {
             NZResult result = new NZResult();
             Future<NZResult> ft = new Future<NZResult>();
 

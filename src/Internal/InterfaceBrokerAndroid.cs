@@ -1,12 +1,9 @@
 using System;
 using Valrinor.Base;
 using Valrinor.SDK.Editor;
-using Valrinor.SDK.Client;
 using UnityEngine;
 using System.Diagnostics;
 using Valrinor.Internal;
-using Valrinor.SDK.Internal.MainUtil;
-using Valrinor.Interface;
 
 
 namespace Valrinor.SDK.Internal {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Valrinor.Base;
-using Valrinor.SDK.Client;
 using Valrinor.SDK.Editor;
 
 namespace Valrinor.SDK.Internal {
