@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Valrinor.SDK.Internal;
+using Xunit;
+
+namespace Valrinor.SDK.Tests
+{
+    /// <summary>
+    /// The SDK on platform Android, reaching the device stand-in over a websocket on this machine.
+    /// </summary>
+    public class AndroidTests
+    {
+        static void OnAndroid(Action body) => Sdk.Run(() =>
+        {
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                InterfaceBroker.Initialize();
+                Assert.IsType<InterfaceBrokerWebsocket>(InterfaceBroker.impl);
+                body();
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.WindowsEditor;
+                InterfaceBroker.impl = Sdk.recorder;
+            }
+        });
+
+        [Fact]
+        public void Job18_RequestsAreAnsweredOverTheWebsocket() => OnAndroid(() =>
+        {
+            var result = NZAuth.Login("guest");
+            Assert.Equal((200, "Success"), (result.code, result.description));
+            Assert.Equal(200, Sdk.Await<NZResult>(done => NZAuth.Logout(done)).code);
+        });
+
+        [Fact]
+        public void Job15_PushedGameServerMessagesReachTheListeners() => OnAndroid(() =>
+        {
+            const string uri = "Noti://GameServer.notifyGameServerMessage";
+            (string uri, Dictionary<string, object> message) first = default, second = default;
+            Action<string, Dictionary<string, object>> firstListener = (u, m) => first = (u, m);
+            Action<string, Dictionary<string, object>> secondListener = (u, m) => second = (u, m);
+
+            NZGameServer.RegisterGameServerMessageListener(firstListener);
+            AndroidDevice.Notify(uri, new Dictionary<string, object> { { "uri", "/match" }, { "message", new Dictionary<string, object> { { "round", 2 } } } });
+            Sdk.Until(() => first.uri != null);
+            Assert.Equal("/match", first.uri);
+            Assert.Equal(2, first.message["round"]);
+
+            NZGameServer.UnregisterGameServerMessageListener(firstListener);
+            NZGameServer.RegisterGameServerMessageListener(secondListener);
+            AndroidDevice.Notify(uri, new Dictionary<string, object> { { "uri", "/chat" }, { "message", new Dictionary<string, object>() } });
+            Sdk.Until(() => second.uri != null);
+            Assert.Equal("/chat", second.uri);
+            Assert.Equal("/match", first.uri);
+            NZGameServer.UnregisterGameServerMessageListener(secondListener);
+        });
+    }
+}
