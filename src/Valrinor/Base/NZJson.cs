@@ -23,11 +23,13 @@ namespace Valrinor.Base
 
         public static T JsonToObject<T>(string json)
         {
-            if (typeof(T) == typeof(object) || typeof(T) == typeof(Dictionary<string, object>))
-                return (T)ToObject(JsonConvert.DeserializeObject<JToken>(json, settings));
+            if (typeof(T) != typeof(object) && typeof(T) != typeof(Dictionary<string, object>) && typeof(T) != typeof(List<object>))
+                return JsonConvert.DeserializeObject<T>(json, settings);
+
+            var value = ToObject(JsonConvert.DeserializeObject<JToken>(json, settings));
             if (typeof(T) == typeof(List<object>))
-                return (T)(object)new List<object>((object[])ToObject(JsonConvert.DeserializeObject<JToken>(json, settings)));
-            return JsonConvert.DeserializeObject<T>(json, settings);
+                return (T)(object)new List<object>((object[])value);
+            return (T)value;
         }
 
         public static string ObjectToJson(object value)
