@@ -3,17 +3,13 @@
 // WebSocketSharp-netstandard, whose service base is WebSocketBehavior and whose log output is
 // Logger.Output.
 using System;
+using System.Net.Sockets;
 
 namespace Valrinor.Base.WebSocketSharp
 {
     public enum LogLevel
     {
         Trace = global::WebSocketSharp.LogLevel.Trace,
-        Debug = global::WebSocketSharp.LogLevel.Debug,
-        Info = global::WebSocketSharp.LogLevel.Info,
-        Warn = global::WebSocketSharp.LogLevel.Warn,
-        Error = global::WebSocketSharp.LogLevel.Error,
-        Fatal = global::WebSocketSharp.LogLevel.Fatal,
     }
 
     public sealed class Logger
@@ -27,7 +23,6 @@ namespace Valrinor.Base.WebSocketSharp
 
         public LogLevel Level
         {
-            get { return (LogLevel)logger.Level; }
             set { logger.Level = (global::WebSocketSharp.LogLevel)value; }
         }
 
@@ -81,9 +76,20 @@ namespace Valrinor.Base.WebSocketSharp.Server
             server.AddWebSocketService<WebSocketService.Behavior>(path, behavior => behavior.Attach(initializer()));
         }
 
+        /// <summary>
+        /// The package wraps a listener that fails to start, such as on a taken port, in an
+        /// InvalidOperationException; the caller retries on the SocketException itself.
+        /// </summary>
         public void Start()
         {
-            server.Start();
+            try
+            {
+                server.Start();
+            }
+            catch (InvalidOperationException e) when (e.InnerException is SocketException)
+            {
+                throw e.InnerException;
+            }
         }
     }
 
