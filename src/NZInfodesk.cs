@@ -262,11 +262,11 @@ namespace Valrinor.SDK
             // purpose, because the async overload wraps this call.
             using(var logger = new Valrinor.Internal.Logger()) {
                 return InterfaceBroker.RequestAsync("Valrinor://Infodesk.registerWhitelist",
-                                               () => new Dictionary<string, object> {
-                                                   {"deviceNickname", deviceNickname}	//디바이스 별칭
-                                               },
-                                               callback: null
-                                              ).Acquire();
+                                                    () => new Dictionary<string, object> {
+                                                        {"deviceNickname", deviceNickname}	//디바이스 별칭
+                                                    },
+                                                    callback: null
+                                                   ).Acquire();
             }
         }
         

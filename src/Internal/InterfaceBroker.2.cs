@@ -8,7 +8,6 @@ using ValrinorImpl.SDK;
 using Valrinor.SDK.Mock;
 using Valrinor.Internal;
 
-
 namespace Valrinor.SDK.Internal
 {
     /// <summary>
