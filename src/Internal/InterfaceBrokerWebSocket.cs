@@ -14,6 +14,8 @@ namespace Valrinor.SDK.Internal
     {
         private static int retryCount = 0;
         private static int websocketPort;
+        // A random path told only to the plugin; the server refuses a connection to any other path.
+        private static readonly string servicePath = "/" + Guid.NewGuid().ToString("N");
 
         private static DynamicAndroidJavaClass unity;
         private static DynamicAndroidJavaClass plugin;
@@ -66,7 +68,7 @@ namespace Valrinor.SDK.Internal
                 ws.Log.SetOutput((ld, msg) => { NZDebug.Verbose(ld.Message); });
                 ws.Log.Level = LogLevel.Trace;
 
-                ws.AddWebSocketService<NZNativeSession>("/", () => new NZNativeSession(this));
+                ws.AddWebSocketService<NZNativeSession>(servicePath, () => new NZNativeSession(this));
 
                 try
                 {
@@ -105,7 +107,7 @@ namespace Valrinor.SDK.Internal
                 activity = unity.GetStatic("currentActivity", DynamicAndroidJavaClass.GetAndroidJavaObjectType());
 
                 SetupServer();
-                if (!plugin.CallStatic<bool>("initialize", activity, "ws://localhost:" + websocketPort + "/"))
+                if (!plugin.CallStatic<bool>("initialize", activity, "ws://localhost:" + websocketPort + servicePath))
                 {
                     return false;
                 }

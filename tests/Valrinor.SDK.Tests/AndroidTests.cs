@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Net.WebSockets;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Valrinor.SDK.Internal;
 using Xunit;
@@ -30,6 +33,10 @@ namespace Valrinor.SDK.Tests
         [Fact]
         public void Job18_RequestsAreAnsweredOverTheWebsocket() => OnAndroid(() =>
         {
+            var port = typeof(InterfaceBrokerWebsocket).GetField("websocketPort", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            using (var other = new ClientWebSocket())
+                Assert.ThrowsAny<WebSocketException>(() => other.ConnectAsync(new Uri("ws://localhost:" + port + "/"), CancellationToken.None).GetAwaiter().GetResult());
+
             var result = NZAuth.Login("guest");
             Assert.Equal((200, "Success"), (result.code, result.description));
             Assert.Equal(200, Sdk.Await<NZResult>(done => NZAuth.Logout(done)).code);
