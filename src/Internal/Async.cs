@@ -81,10 +81,9 @@ namespace Valrinor.SDK.Internal {
         }
 
         public static void RunAsync<T>(Func<T> task, Action<T> callback) {
-            // This overload logs but does not return, so it goes on and dereferences the null
-            // manager.
             if (NZApplication.asyncManager == null) {
                 NZDebug.Error("AsyncManager.instance is null");
+                return;
             }
 
             NZApplication.asyncManager.RunAsync(() => {
@@ -109,14 +108,14 @@ namespace Valrinor.SDK.Internal {
             Future<NZResult<T>> ft = new Future<NZResult<T>>();
 
             NZApplication.asyncManager.RunAsync(() => {
-                NZResult<T> result;
+                NZResult<T> result = null;
                 try {
                     result = task();
                 } finally {
                     TestEnv.safeRelease();
+                    // A task that throws produces null, so Acquire does not wait forever.
+                    ft.Produce(result);
                 }
-                // If the task throws, Produce never runs and Acquire waits forever.
-                ft.Produce(result);
             });
 
             return ft;
@@ -132,13 +131,13 @@ namespace Valrinor.SDK.Internal {
             Future<NZResult> ft = new Future<NZResult>();
 
             NZApplication.asyncManager.RunAsync(() => {
-                NZResult result;
+                NZResult result = null;
                 try {
                     result = task();
                 } finally {
                     TestEnv.safeRelease();
+                    ft.Produce(result);
                 }
-                ft.Produce(result);
             });
 
             return ft;
@@ -154,8 +153,12 @@ namespace Valrinor.SDK.Internal {
             Future<T> ft = new Future<T>();
 
             NZApplication.asyncManager.RunAsync(() => {
-                T result = task();
-                ft.Produce(result);
+                T result = default(T);
+                try {
+                    result = task();
+                } finally {
+                    ft.Produce(result);
+                }
             });
 
             return ft;
@@ -174,8 +177,11 @@ namespace Valrinor.SDK.Internal {
             Future<object> ft = new Future<object>();
 
             NZApplication.asyncManager.RunAsync(() => {
-                task();
-                ft.Produce(new object());
+                try {
+                    task();
+                } finally {
+                    ft.Produce(new object());
+                }
             });
 
             return ft;

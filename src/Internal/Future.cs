@@ -15,7 +15,7 @@ namespace Valrinor.SDK.Internal {
         public Future () { /* NOTHING HERE */ }
 
         public void Produce (T value) {
-            NZDebug.Verbose("Future<" + typeof(T).Name + ">::Produce : " + value.ToString());
+            NZDebug.Verbose("Future<" + typeof(T).Name + ">::Produce : " + value);
 
             // A value may be produced only once; a second Produce throws.
             if (hasValue) { throw new InvalidOperationException("already has value"); }

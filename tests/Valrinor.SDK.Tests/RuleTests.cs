@@ -102,6 +102,22 @@ namespace Valrinor.SDK.Tests
 
             var fromWorker = Async.RunAsync(() => NZApplication.Pause());
             Assert.Equal(200, fromWorker.Acquire().code);
+
+            var empty = new Future<string>();
+            empty.Produce(null);
+            Assert.Null(empty.Acquire());
+            Assert.Null(Async.RunAsync(new Func<NZResult<int>>(() => throw new InvalidOperationException("task failed"))).Acquire());
+
+            var manager = NZApplication.asyncManager;
+            NZApplication.asyncManager = null;
+            try
+            {
+                Async.RunAsync(() => 1, (int value) => { });
+            }
+            finally
+            {
+                NZApplication.asyncManager = manager;
+            }
         });
 
         [Fact]
