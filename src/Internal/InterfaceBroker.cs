@@ -127,13 +127,14 @@ namespace Valrinor.SDK.Internal {
                     result.description = rawResult.description;
                     result.content = responseHandler(result.code, result.description, rawResult.content);
                 } catch (Exception e) {
-                    // When a caller passes its own exception handler it is never invoked, and the
-                    // partly filled result is delivered unchanged.
+                    result.code = NZResult.NZResultCode.ClientException;
+                    // Example description: the uri, a line break, then the exception message.
+                    result.description = uri + "\r\n" + e.Message;
+                    // A caller's own exception handler is given the result instead of the log.
                     if (exceptionHandler == null) {
-                        result.code = NZResult.NZResultCode.ClientException;
-                        // Example description: the uri, a line break, then the exception message.
-                        result.description = uri + "\r\n" + e.Message;
                         Debug.LogException(e);
+                    } else {
+                        exceptionHandler(result);
                     }
                 }
 
@@ -184,10 +185,12 @@ namespace Valrinor.SDK.Internal {
                         responseHandler(result.code, result.description);
                     }
                 } catch (Exception e) {
+                    result.code = NZResult.NZResultCode.ClientException;
+                    result.description = uri + "\r\n" + e.Message;
                     if (exceptionHandler == null) {
-                        result.code = NZResult.NZResultCode.ClientException;
-                        result.description = uri + "\r\n" + e.Message;
                         Debug.LogException(e);
+                    } else {
+                        exceptionHandler(result);
                     }
                 }
 

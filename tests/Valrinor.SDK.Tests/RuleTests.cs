@@ -87,6 +87,16 @@ namespace Valrinor.SDK.Tests
             var result = NZMessage.LoadUnreadMessageCount("box");
             Assert.Equal(NZResult.NZResultCode.ClientException, result.code);
             Assert.StartsWith("Valrinor://Message.loadUnreadMessageCount\r\n", result.description);
+
+            NZResult handled = null;
+            result = InterfaceBroker.Request<int>("Valrinor://Message.loadUnreadMessageCount", () => null,
+                (code, description, contents) => (int)contents["messageCount"], x => handled = x).Acquire();
+            Assert.Equal(NZResult.NZResultCode.ClientException, result.code);
+            Assert.Same(result, handled);
+            var withoutContent = InterfaceBroker.Request("Valrinor://Application.pause", () => null,
+                (code, description) => throw new InvalidOperationException("handler failed"), x => handled = x).Acquire();
+            Assert.Equal(NZResult.NZResultCode.ClientException, withoutContent.code);
+            Assert.Same(withoutContent, handled);
         });
 
         [Fact]
