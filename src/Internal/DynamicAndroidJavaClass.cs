@@ -50,12 +50,11 @@ namespace Valrinor.SDK.Internal {
             return (T)GetStatic(name, typeof(T));
         }
         /// <summary>
-        /// The type parameter shadows the field, so GetMethod is looked up on the requested result
-        /// type rather than on the Java class type.
+        /// GetStatic is looked up on the Java class type and closed over the requested result type.
         /// </summary>
         public object GetStatic (string name, Type type) {
 
-            var mi = type.GetMethod("GetStatic").MakeGenericMethod(type);
+            var mi = this.type.GetMethod("GetStatic").MakeGenericMethod(type);
             return mi.Invoke(instance, new object[]{ name });
         }
         public T CallStatic<T> (string name, params object[] args){

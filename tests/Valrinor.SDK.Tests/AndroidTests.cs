@@ -37,6 +37,8 @@ namespace Valrinor.SDK.Tests
             using (var other = new ClientWebSocket())
                 Assert.ThrowsAny<WebSocketException>(() => other.ConnectAsync(new Uri("ws://localhost:" + port + "/"), CancellationToken.None).GetAwaiter().GetResult());
 
+            Assert.NotNull(new DynamicAndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<object>("currentActivity"));
+
             var result = NZAuth.Login("guest");
             Assert.Equal((200, "Success"), (result.code, result.description));
             Assert.Equal(200, Sdk.Await<NZResult>(done => NZAuth.Logout(done)).code);
