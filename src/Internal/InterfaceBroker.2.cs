@@ -221,7 +221,11 @@ namespace Valrinor.SDK.Internal
                         paramList[paramList.Length-1] = o;
                     }
 
-                    m.Invoke(null, paramList);
+                    var r = m.Invoke(null, paramList);
+
+                    // Without a callback parameter the method answers when it returns.
+                    if (m.GetParameters().Length == 0 || m.GetParameters().Last().Name != "callback")
+                        callback(NZRawResult.CreateFromRawData(NZResult.NZResultCode.Success, "", new Dictionary<string, object>() { { GetResponseKey(m), r } }));
                 }
                 else
                 {
@@ -251,10 +255,11 @@ namespace Valrinor.SDK.Internal
                     }
                     else
                     {
-                        // Other instance methods only create an object; the callback is never
-                        // invoked on this path.
+                        // Other instance methods run on a new instance made without the request
+                        // content, and answer when they return.
                         object o = Activator.CreateInstance(m.DeclaringType);
                         NZDebug.Verbose(o.ToString());
+                        callback(NZRawResult.CreateFromRawData(NZResult.NZResultCode.Success, "", new Dictionary<string, object>() { { GetResponseKey(m), m.Invoke(o, new object[] { }) } }));
                     }
                 }
             }
