@@ -67,6 +67,10 @@ namespace Valrinor.SDK.Mock
 
         private void Register()
         {
+            if (codeGenerator == null)
+            {
+                codeGenerator = () => NZResult.NZResultCode.Success;
+            }
             if (descriptionGenerator == null)
             {
                 descriptionGenerator = () => "";

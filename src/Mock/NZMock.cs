@@ -9,7 +9,7 @@ namespace Valrinor.SDK.Mock
 {
     public sealed class NZMock
     {
-        private static Dictionary<string, Func<NZResult<object>>> mocks { get; set; }
+        private static Dictionary<string, Func<NZResult<object>>> mocks { get; set; } = new Dictionary<string, Func<NZResult<object>>>();
 
         public static NZMockSelector<T> Select<T>() where T : NZObject<string, object>
         {
@@ -42,7 +42,7 @@ namespace Valrinor.SDK.Mock
             NZDebug.Debug("NZMock::Register : " + uri);
             mocks[uri] = () => new NZResult<object>()
             {
-                content = value
+                content = value()
             };
         }
 

@@ -358,13 +358,16 @@ namespace Valrinor.SDK.Tests
             {
                 InterfaceBroker.Initialize();
                 Assert.IsType<InterfaceBrokerNative>(InterfaceBroker.impl);
-                NZMock.Initialize();
                 var promotion = new NZPromotion(new Dictionary<string, object> { { "seq", 9 } });
                 NZMock.Method(() => NZPromotion.LoadEndingPromotion()).Code(200).Description("mocked").Should(promotion);
                 var result = NZPromotion.LoadEndingPromotion();
                 Assert.Equal((200, "mocked"), (result.code, result.description));
                 Assert.Same(promotion, result.content);
                 Assert.Same(promotion, Sdk.Await<NZResult<NZPromotion>>(done => NZPromotion.LoadEndingPromotion(done)).content);
+                NZMock.Method(() => NZPromotion.LoadEndingPromotion()).Should(promotion);
+                Assert.Equal((200, ""), (NZPromotion.LoadEndingPromotion().code, NZPromotion.LoadEndingPromotion().description));
+                NZMock.Select<NZPlayer>().Property(x => x.playerId).Should("p9");
+                Assert.Equal("p9", NZMock.GetResult("Valrinor://NZPlayer.getPlayerId").content);
 
                 NZMock.Method(() => NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.Starting)).Code(503).WithoutContent();
                 var promotions = NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.Starting);
