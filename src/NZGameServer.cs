@@ -89,11 +89,15 @@ namespace Valrinor.SDK
                 },
                 (result) =>
                 {
+                    if (result.content == null)
+                    {
+                        return;
+                    }
                     var uri = (string) result.content[0];
                     var message = (Dictionary<string, object>) result.content[1];
                     lock (listeners)
                     {
-                        foreach (var listener in listeners)
+                        foreach (var listener in listeners.ToArray())
                         {
                             listener(uri, message);
                         }
@@ -133,7 +137,7 @@ namespace Valrinor.SDK
                         var uri = (string) contents["uri"];
                         listeners.Lock(() =>
                         {
-                            foreach (var l in listeners)
+                            foreach (var l in listeners.ToArray())
                             {
                                 l(uri, message);
                             }

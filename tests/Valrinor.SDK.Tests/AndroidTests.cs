@@ -52,6 +52,10 @@ namespace Valrinor.SDK.Tests
             Action<string, Dictionary<string, object>> firstListener = (u, m) => first = (u, m);
             Action<string, Dictionary<string, object>> secondListener = (u, m) => second = (u, m);
 
+            int onceCalls = 0;
+            Action<string, Dictionary<string, object>> once = null;
+            once = (u, m) => { onceCalls++; NZGameServer.UnregisterGameServerMessageListener(once); };
+            NZGameServer.RegisterGameServerMessageListener(once);
             NZGameServer.RegisterGameServerMessageListener(firstListener);
             AndroidDevice.Notify(uri, new Dictionary<string, object> { { "uri", "/match" }, { "message", new Dictionary<string, object> { { "round", 2 } } } });
             Sdk.Until(() => first.uri != null);
@@ -64,6 +68,7 @@ namespace Valrinor.SDK.Tests
             Sdk.Until(() => second.uri != null);
             Assert.Equal("/chat", second.uri);
             Assert.Equal("/match", first.uri);
+            Assert.Equal(1, onceCalls);
             NZGameServer.UnregisterGameServerMessageListener(secondListener);
         });
     }
