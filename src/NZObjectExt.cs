@@ -9,8 +9,8 @@ namespace Valrinor.SDK
         #region NZObject Extensions
 
         /// <summary>
-        /// Looks up a key and casts to TReturn, returning the default on a missing key or a failed
-        /// cast.
+        /// Looks up a key and casts to TReturn, returning the default on a missing key, a null value
+        /// or a failed cast.
         /// </summary>
         public static TReturn GetValueOrDefault<TKey, TReturn>(
             this NZObject<TKey, object> dictionary,
@@ -23,7 +23,7 @@ namespace Valrinor.SDK
             }
 
             object value;
-            if (dictionary.TryGetValue(key, out value))
+            if (dictionary.TryGetValue(key, out value) && value != null)
             {
                 try
                 {
@@ -39,10 +39,8 @@ namespace Valrinor.SDK
 
                     return ret;
                 }
-                catch (InvalidCastException)
+                catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
                 {
-                    // A null value for a present key throws here rather than returning the
-                    // default.
                     NZDebug.Debug("InvalidCasting : " + key.ToString() + " / " + value.ToString() + " / " + value.GetType().Name + " -> " + typeof(TReturn).Name);
                     return defaultValue;
                 }
@@ -57,7 +55,7 @@ namespace Valrinor.SDK
     TReturn defaultValue)
         {
             // Enum values are stored as strings and matched case-insensitively by name; a missing
-            // key compares against the empty string and yields the default.
+            // key or a null value compares against the empty string and yields the default.
             string value = dictionary.GetValueOrDefault<TKey, string>(key, string.Empty);
             foreach (TReturn enumValue in Enum.GetValues(typeof(TReturn)))
             {

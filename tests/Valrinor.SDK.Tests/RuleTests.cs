@@ -54,6 +54,8 @@ namespace Valrinor.SDK.Tests
             Assert.Equal(NZConfiguration.NZDebugLevel.Debug, configuration.debugLevel);
             Assert.Equal(NZConfiguration.NZServerType.Beta, configuration.serverType);
             Assert.Equal(NZConfiguration.NZDebugLevel.Verbose, new NZConfiguration(new Dictionary<string, object>()).debugLevel);
+            Assert.Equal(NZConfiguration.NZDebugLevel.Verbose, new NZConfiguration(new Dictionary<string, object> { { "debugLevel", null } }).debugLevel);
+            Assert.Equal(-1, new NZPromotion(new Dictionary<string, object> { { "seq", null } }).sequence);
 
             var promotion = new NZPromotion(new Dictionary<string, object> { { "beginTime", 17 }, { "seq", "3" } });
             Assert.Equal(17L, promotion.beginTime);
