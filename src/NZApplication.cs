@@ -49,7 +49,7 @@ namespace Valrinor.SDK {
 		}
 			
 		private void LoadPresets() {
-			if (!NZSharedData.instance.useSimulation) {
+			if (NZSharedData.instance == null || !NZSharedData.instance.useSimulation) {
 				return;
 			}
 
@@ -79,7 +79,7 @@ namespace Valrinor.SDK {
 					NZDebug.Error("NZSharedData -> null");
 				}
 
-				switch (NZSharedData.instance.configuration.debugLevel) {
+				switch (NZSharedData.instance?.configuration.debugLevel) {
 				case NZConfiguration.NZDebugLevel.Verbose:
 					NZDebug.logLevel = NZDebug.LogLevel.VERBOSE;
 					break;

@@ -590,7 +590,7 @@ namespace Valrinor.SDK.Editor
 
                 var dict = NZJson.JsonToObject<Dictionary<string, object>>(json);
                 // Every listed key must exist with the exact type, or the cast throws and the rest
-                // of the load stops; httpTimeOutSec is not read and stays 0.
+                // of the load stops; httpTimeOutSec is optional and stays 0 when absent.
                 instance.configuration = new NZMutableConfiguration();
                 var subData = (Dictionary<string, object>)dict["configuration"];
                 instance.configuration.appId = (string)subData["appId"];
@@ -604,6 +604,8 @@ namespace Valrinor.SDK.Editor
                 instance.configuration.useTermsUI = (bool)subData["useTermsUI"];
                 instance.configuration.useGameFramework = (bool)subData["useGameFramework"];
                 instance.configuration.isCustomMarket = (bool)subData["isCustomMarket"];
+                if (subData.ContainsKey("httpTimeOutSec"))
+                    instance.configuration.httpTimeOutSec = (int)subData["httpTimeOutSec"];
 
                 instance.editorSDKConfiguration = new NZEditorSDKConfiguration();
                 subData = (Dictionary<string, object>)dict["editorSDKConfiguration"];
