@@ -198,11 +198,11 @@ namespace Valrinor.SDK {
 		}
 
 		public static NZResult Resume() {
-			return _Resume((Action<NZResult>)null).Acquire();
+			return _Resume(null).Acquire();
 		}
 
 		public static NZResult Resume(NZIdpAccount account) {
-			return _Resume(account, (Action<NZResult>)null).Acquire();
+			return _Resume(account, null).Acquire();
 		}
 
 		public static void Resume(Action<NZResult> callback) {

@@ -36,10 +36,9 @@ namespace Valrinor.SDK
         private static readonly string keyResourceMap = "resourceMap";
 
         /// <summary>
-        /// PageKeyInit equals long.MaxValue. PageKeyEnd (-1) is also the nextPageKey of every
-        /// response built on a failed request.
+        /// PageKeyEnd (-1) is also the nextPageKey of every response built on a failed request.
         /// </summary>
-        public static readonly long PageKeyInit = 0x7fffffffffffffff;
+        public static readonly long PageKeyInit = long.MaxValue;
         public static readonly long PageKeyEnd = -1;
         public static readonly string SenderIdCoupon = "coupon";
         public static readonly string SenderIdPromotion = "promotion";

@@ -27,17 +27,13 @@ namespace Valrinor.SDK
             {
                 try
                 {
-                    TReturn ret;
                     // Numeric values may arrive as other integer types, so long goes through
                     // Convert rather than unboxing; other types must match exactly.
                     if (typeof(TReturn) == typeof(long))
                     {
-                        ret = (TReturn)(object)Convert.ToInt64(value);
+                        return (TReturn)(object)Convert.ToInt64(value);
                     }
-                    else
-                        ret = (TReturn)value;
-
-                    return ret;
+                    return (TReturn)value;
                 }
                 catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
                 {

@@ -59,8 +59,7 @@ namespace Valrinor.SDK
             if (customProperty == null)
                 return null;
 
-            bool hasKey = customProperty.ContainsKey(key);
-            if (!hasKey)
+            if (!customProperty.ContainsKey(key))
                 return null;
             return (string)customProperty[key];
         }

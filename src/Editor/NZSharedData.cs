@@ -583,12 +583,11 @@ namespace Valrinor.SDK.Editor
                     data = File.ReadAllText("Assets/Resources/Valrinor/ValrinorSharedData.json");
                 }
 
-                var json = data;
                 // The configuration sections are then rebuilt from a raw dictionary, so the values
                 // set here for them are replaced.
-                instance = NZJson.JsonToObject<NZSharedData>(json);
+                instance = NZJson.JsonToObject<NZSharedData>(data);
 
-                var dict = NZJson.JsonToObject<Dictionary<string, object>>(json);
+                var dict = NZJson.JsonToObject<Dictionary<string, object>>(data);
                 // Every listed key must exist with the exact type, or the cast throws and the rest
                 // of the load stops; httpTimeOutSec is optional and stays 0 when absent.
                 instance.configuration = new NZMutableConfiguration();
@@ -613,7 +612,7 @@ namespace Valrinor.SDK.Editor
                 instance.editorSDKConfiguration.useCustomDeviceKey = (bool)subData["useCustomDeviceKey"];
 
                 if (!Application.isEditor)
-                    NZDebug.Verbose(json);
+                    NZDebug.Verbose(data);
             }
             catch (Exception e)
             {
