@@ -31,7 +31,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job18_RequestsAreAnsweredOverTheWebsocket() => OnAndroid(() =>
+        public void RequestsAreAnsweredOverTheWebsocket() => OnAndroid(() =>
         {
             var port = typeof(InterfaceBrokerWebsocket).GetField("websocketPort", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             using (var other = new ClientWebSocket())
@@ -45,7 +45,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job15_PushedGameServerMessagesReachTheListeners() => OnAndroid(() =>
+        public void PushedGameServerMessagesReachTheListeners() => OnAndroid(() =>
         {
             const string uri = "Noti://GameServer.notifyGameServerMessage";
             (string uri, Dictionary<string, object> message) first = default, second = default;

@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 namespace Valrinor.SDK.Tests
 {
     /// <summary>
-    /// One test a job of ../shared/JOBS.md, on the SDK as Sdk starts it: the simulation broker,
+    /// One test a job the SDK offers, on the SDK as Sdk starts it: the simulation broker,
     /// answering what TestEnv defines.
     /// </summary>
     public class JobTests
@@ -26,7 +26,7 @@ namespace Valrinor.SDK.Tests
         }
 
         [Fact]
-        public void Job01_StartLoadsSettingsAndPresetsAndAnswers() => Sdk.Run(() =>
+        public void StartLoadsSettingsAndPresetsAndAnswers() => Sdk.Run(() =>
         {
             Assert.Equal(NZDebug.LogLevel.ERROR, NZDebug.logLevel);
             Assert.IsType<InterfaceBrokerDummy>(Sdk.chosenBroker);
@@ -57,7 +57,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job02_SignInAndOut() => Sdk.Run(() =>
+        public void SignInAndOut() => Sdk.Run(() =>
         {
             Define("Auth.getIdpAccount", """[200, "Success", {"idpAccount": {"idpCode": "google", "userId": "u1", "accessToken": "t1", "uuid": "d1", "serviceUserId": "s1", "sdkVer": "2.8.0", "clientId": "c1"}}]""");
             var account = NZAuth.idpAccount;
@@ -98,7 +98,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job03_LocalPlayerSavesCustomPropertiesOnSuccessOnly() => Sdk.Run(() =>
+        public void LocalPlayerSavesCustomPropertiesOnSuccessOnly() => Sdk.Run(() =>
         {
             Define("LocalPlayer.getCurrentPlayer", """[200, "Success", {"player": {"playerId": "p1", "customProperty": {"level": "3"}}}]""");
             var player = NZLocalPlayer.currentPlayer;
@@ -123,7 +123,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job04_LookPlayersUp() => Sdk.Run(() =>
+        public void LookPlayersUp() => Sdk.Run(() =>
         {
             var ids = new List<string> { "p1", "p2" };
             Define("Player.loadPlayers", """[200, "Success", {"players": [{"playerId": "p1"}, {"playerId": "p2"}]}]""");
@@ -148,7 +148,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job05_Mailbox() => Sdk.Run(() =>
+        public void Mailbox() => Sdk.Run(() =>
         {
             Define("Message.loadMessages", """
                 [200, "Success", {"nextPageKey": 9007199254740993, "maxCount": 50, "totalCount": 2, "messages": [
@@ -193,7 +193,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job06_Coupons() => Sdk.Run(() =>
+        public void Coupons() => Sdk.Run(() =>
         {
             Define("Coupon.useCoupon", """[460, "CouponUsed", {}]""");
             Assert.Equal(NZCoupon.NZCouponResultCode.CouponUsed, NZCoupon.UseCoupon("CODE-1").code);
@@ -204,7 +204,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job07_Promotions() => Sdk.Run(() =>
+        public void Promotions() => Sdk.Run(() =>
         {
             Define("Promotion.loadPromotions", """[200, "Success", {"promotions": [{"seq": 3, "name": "Sale", "beginTime": 1700000000000, "endTime": 1800000000000, "linkUrl": "game://sale", "portraitImageUrl": "p.png", "landscapeImageUrl": "l.png", "applyType": "click"}]}]""");
             var promotion = NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.Ending).content.Single();
@@ -229,7 +229,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job08_PromotionPopupsGiveTheDeepLinkOnSuccess() => Sdk.Run(() =>
+        public void PromotionPopupsGiveTheDeepLinkOnSuccess() => Sdk.Run(() =>
         {
             Define("PromotionUI.showStartingPromotionPopups", """[200, "Success", {"deepLinkUrl": "game://shop"}]""");
             Assert.Equal("game://shop", Sdk.Await<NZResult<string>>(done => NZPromotionUI.ShowStartingPromotionPopups(done)).content);
@@ -245,7 +245,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job09_Infodesk() => Sdk.Run(() =>
+        public void Infodesk() => Sdk.Run(() =>
         {
             Define("Infodesk.getCurrentInfodesk", """
                 [200, "Success", {"infodesk": {"appVerStatus": "updateRequired", "svcStatus": "close", "verRecent": "1.2.3", "marketUrl": "market://game",
@@ -269,7 +269,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job10_PushSettings() => Sdk.Run(() =>
+        public void PushSettings() => Sdk.Run(() =>
         {
             Define("Push.isEnablePush", """[200, "Success", {"enable": true}]""");
             Assert.True(NZPush.IsEnablePush(NZPush.PushOptionNight));
@@ -281,7 +281,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job11_Terms() => Sdk.Run(() =>
+        public void Terms() => Sdk.Run(() =>
         {
             Define("Terms.hasNewTerms", """[200, "Success", {"hasNewTerms": true}]""");
             Assert.True(NZTerms.hasNewTerms);
@@ -297,7 +297,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job12_SupportViewsSendTheirKeys() => Sdk.Run(() =>
+        public void SupportViewsSendTheirKeys() => Sdk.Run(() =>
         {
             NZSupport.ShowCSView();
             Assert.Empty(Sdk.Sent("Valrinor://Support.showCSView"));
@@ -312,7 +312,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job13_WebViewAndInvitations() => Sdk.Run(() =>
+        public void WebViewAndInvitations() => Sdk.Run(() =>
         {
             Define("Utility.showInAppWebView", """[200, "Success", {"deepLinkUrl": "game://home"}]""");
             Assert.Equal("game://home", Sdk.Await<NZResult<string>>(done => NZUtility.ShowInAppWebView("https://page", done)).content);
@@ -329,7 +329,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job14_ReviewServerAddress() => Sdk.Run(() =>
+        public void ReviewServerAddress() => Sdk.Run(() =>
         {
             Define("Review.getReviewServerAddress", """[200, "Success", {"reviewServerAddress": "review.example:8080"}]""");
             Assert.Equal("review.example:8080", NZReview.reviewServerAddress);
@@ -338,7 +338,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job15_GameServerRelayGivesTheResponse() => Sdk.Run(() =>
+        public void GameServerRelayGivesTheResponse() => Sdk.Run(() =>
         {
             Define("GameServer.request", """[200, "Success", {"response": {"gold": 10}}]""");
             var header = new Dictionary<string, object> { { "token", "t" } };
@@ -351,7 +351,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job16_MockedAnswersOnTheNativeBroker() => Sdk.Run(() =>
+        public void MockedAnswersOnTheNativeBroker() => Sdk.Run(() =>
         {
             NZSharedData.UseSimulation = false;
             try
@@ -385,7 +385,7 @@ namespace Valrinor.SDK.Tests
         });
 
         [Fact]
-        public void Job17_OneSdkObjectAcrossScenes() => Sdk.Run(() =>
+        public void OneSdkObjectAcrossScenes() => Sdk.Run(() =>
         {
             var retained = Object.FindObjectOfType<NZRetain>();
             Assert.Same(retained.gameObject, Object.FindObjectOfType<NZApplication>().gameObject);
